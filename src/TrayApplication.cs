@@ -47,7 +47,7 @@ namespace UsbTranslator
       // tray icon
       notifyIcon.Text = "Belnevo USB Com Adapter";
       notifyIcon.Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
-      notifyIcon.Click += notifyIcon_Click;
+      notifyIcon.MouseClick += notifyIcon_Click;
       notifyIcon.ContextMenuStrip = contextMenuStrip;
       notifyIcon.Visible = true;
 
@@ -73,8 +73,8 @@ namespace UsbTranslator
 
     void notifyIcon_Click(object sender, EventArgs args)
     {
-      // The NotifyIcon click passes MouseEventArgs. A right click is left to open the context
-      // menu.
+      // Subscribed to MouseClick, which passes MouseEventArgs. A right click is left to open the
+      // context menu.
       if (MouseButtons.Left == ((MouseEventArgs)args).Button)
         ShowOrHideMainForm();
     }

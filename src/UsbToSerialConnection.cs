@@ -1,6 +1,6 @@
 using System;
-using StandardCommunicationLib;
-using UsbCommunicationLib;
+using IA.Common.StandardCommunication;
+using IA.Common.UsbCommunication;
 using System.Diagnostics;
 using VSPortLib;
 
