@@ -67,6 +67,13 @@ namespace UsbTranslator
       base.OnLoad(args);
     }
 
+    protected override void OnShown(EventArgs args)
+    {
+      // Mono shows the form after OnLoad whatever Visible says, so it is hidden again here.
+      Hide();
+      base.OnShown(args);
+    }
+
     #endregion
 
     #region Event handler
