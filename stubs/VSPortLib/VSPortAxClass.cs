@@ -38,7 +38,7 @@ namespace VSPortLib
         /// <summary> The live ports of the folder, whichever process made them; a link whose pty is gone is not one. </summary>
         private static string[] LivePorts
         {
-            get { return Directory.GetFiles(Folder).Where(File.Exists).Select(Path.GetFileName).OrderBy(n => n).ToArray(); }
+            get { return Directory.GetFiles(Folder).Where(link => 0 == access(link, 0)).Select(Path.GetFileName).OrderBy(n => n).ToArray(); }
         }
 
         public bool IsCreated { get { lock (syncRoot) return null != link; } }
@@ -159,6 +159,7 @@ namespace VSPortLib
         [DllImport("libc")] private static extern IntPtr ptsname(int fd);
         [DllImport("libc")] private static extern int open(string path, int flags);
         [DllImport("libc")] private static extern int close(int fd);
+        [DllImport("libc")] private static extern int access(string path, int mode);
         [DllImport("libc")] private static extern int symlink(string target, string path);
         [DllImport("libc")] private static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
         [DllImport("libc")] private static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
