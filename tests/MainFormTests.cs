@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace UsbTranslator.Tests
+{
+    public class MainFormTests
+    {
+        private static Dictionary<string, Tuple<string, string>> Mapping(MainForm form)
+        {
+            return (Dictionary<string, Tuple<string, string>>)TestEnvironment.Private(form, "usbToSerialMapping");
+        }
+
+        [Fact]
+        public void SavedPortsAndBaudRatesAreLoadedByTheNextWindow()
+        {
+            MainForm form = new MainForm();
+            TestEnvironment.Private(form, "UpdateUsbToSerialMapping", "RA800 (SN: 1)", "COM3", "9600");
+            TestEnvironment.Private(form, "UpdateUsbToSerialMapping", "RA800 (SN: 2)", "COM4", "115200");
+            form.SaveSettings();
+
+            Assert.Equal(Mapping(form), Mapping(new MainForm()));
+            Assert.Equal(2, Mapping(new MainForm()).Count);
+
+            // Arrays of unequal length give an empty mapping.
+            Properties.Settings.Default.BaudRates = new[] { "9600" };
+            Assert.Empty(Mapping(new MainForm()));
+        }
+
+        [Theory]
+        [InlineData(true, 2)]
+        [InlineData(false, 1)]
+        public void AdvancedModeGivesARowPerDeviceAndSimpleModeOne(bool advancedMode, int rows)
+        {
+            string first = TestEnvironment.PlugIn(301), second = TestEnvironment.PlugIn(302);
+            Properties.Settings.Default.AdvancedMode = advancedMode;
+            // The window starts once both devices are known, as at a start with both plugged in.
+            Assert.True(TestEnvironment.WaitUntil(() => 2 == UsbDeviceDetector.AvailableUsbDevices.Count));
+
+            MainForm form = new MainForm();
+            UsbTranslatorPanelControl panel = (UsbTranslatorPanelControl)TestEnvironment.Private(form, "usbTranslatorPanelControl");
+
+            Assert.True(TestEnvironment.WaitUntil(() => rows <= panel.Count));
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(rows, panel.Count);
+            Properties.Settings.Default.AdvancedMode = true;
+            Directory.Delete(first, true);
+            Directory.Delete(second, true);
+        }
+    }
+}

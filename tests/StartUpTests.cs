@@ -1,0 +1,60 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using Belnevo.Diagnostic;
+using Xunit;
+
+namespace UsbTranslator.Tests
+{
+    public class StartUpTests
+    {
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        static extern uint RegisterWindowMessage(string lpString);
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        static extern bool SendNotifyMessage(IntPtr hWnd, uint msg, int wParam, int lParam);
+
+        private static string Log()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UsbTranslator", "UsbTranslator.log");
+            using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) return reader.ReadToEnd();
+        }
+
+        [Fact]
+        public void TraceLinesAndUnhandledExceptionsReachTheLog()
+        {
+            string line = "INFO: " + Guid.NewGuid();
+            Trace.Listeners.Add(TraceLogger.Instance);
+            Trace.WriteLine(line);
+            Exception exception;
+            try { throw new InvalidOperationException("unhandled " + line); }
+            catch (Exception e) { exception = e; }
+            ExceptionCollector.Instance.UnhandledExceptionEventHandler(this, new UnhandledExceptionEventArgs(exception, false));
+            Trace.Listeners.Remove(TraceLogger.Instance);
+
+            Assert.Contains(line, Log());
+            Assert.Contains("ERROR: Unhandled exception: System.InvalidOperationException: unhandled " + line, Log());
+            Assert.Contains("at UsbTranslator.Tests.StartUpTests.TraceLinesAndUnhandledExceptionsReachTheLog", Log());
+        }
+
+        [Fact]
+        public void TheRegisteredMessageShowsTheWindowOfAMinimizedCopy()
+        {
+            uint message = RegisterWindowMessage("{E0EBC91B-2663-42E6-960A-D0A6F1AEFCF6}");
+            TrayApplication tray = null;
+            // The copy's message loop goes on for the rest of the run, as its window takes part in it.
+            Thread thread = new Thread(() => { tray = new TrayApplication(new[] { "minimized" }, message); Application.Run(tray); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(TestEnvironment.WaitUntil(() => null != tray && tray.IsHandleCreated));
+            Form mainForm = (Form)TestEnvironment.Private(tray, "mainForm");
+            Assert.False(mainForm.Visible);
+
+            Assert.True(SendNotifyMessage((IntPtr)(-1), message, 0, 0));
+
+            Assert.True(TestEnvironment.WaitUntil(() => mainForm.Visible));
+        }
+    }
+}
