@@ -28,6 +28,26 @@ namespace UsbTranslator.Tests
             Assert.Empty(Mapping(new MainForm()));
         }
 
+        [Fact]
+        public void ARowConnectsAndDisconnectsItsDeviceAndPort()
+        {
+            string folder = TestEnvironment.PlugIn(401);
+            Assert.True(TestEnvironment.WaitUntil(() => UsbDeviceDetector.AvailableUsbDevices.Contains(new UsbDeviceBase(0x0EEA, 0x1013, "401"))));
+            UsbTranslatorPanelControl panel = (UsbTranslatorPanelControl)TestEnvironment.Private(new MainForm(), "usbTranslatorPanelControl");
+            Assert.True(TestEnvironment.WaitUntil(() => null != panel.GetUsbToSerialControlByUsbDeviceName("RA800 (SN: 401)")));
+            UsbToSerialControl row = panel.GetUsbToSerialControlByUsbDeviceName("RA800 (SN: 401)");
+            string link = Path.Combine(TestEnvironment.VirtualPortsDir, row.SelectedSerialPortName);
+
+            TestEnvironment.Private(row, "ConnectButton_Click", null, null);
+            Assert.Equal(UsbToSerialControl.ControlState.Connected, row.State);
+            Assert.True(File.Exists(link));
+
+            TestEnvironment.Private(row, "ConnectButton_Click", null, null);
+            Assert.Equal(UsbToSerialControl.ControlState.Disconnected, row.State);
+            Assert.False(File.Exists(link));
+            Directory.Delete(folder, true);
+        }
+
         [Theory]
         [InlineData(true, 2)]
         [InlineData(false, 1)]

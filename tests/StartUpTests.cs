@@ -40,7 +40,7 @@ namespace UsbTranslator.Tests
         }
 
         [Fact]
-        public void TheRegisteredMessageShowsTheWindowOfAMinimizedCopy()
+        public void TheRegisteredMessageAndALeftClickOnTheTrayIconShowTheWindowOfAMinimizedCopy()
         {
             uint message = RegisterWindowMessage("{E0EBC91B-2663-42E6-960A-D0A6F1AEFCF6}");
             TrayApplication tray = null;
@@ -55,6 +55,14 @@ namespace UsbTranslator.Tests
             Assert.True(SendNotifyMessage((IntPtr)(-1), message, 0, 0));
 
             Assert.True(TestEnvironment.WaitUntil(() => mainForm.Visible));
+
+            // A left click on the tray icon hides the window, and the next shows it again.
+            NotifyIcon notifyIcon = (NotifyIcon)TestEnvironment.Private(tray, "notifyIcon");
+            MouseEventArgs leftClick = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+            tray.Invoke(new Action(() => TestEnvironment.Private(notifyIcon, "OnMouseClick", leftClick)));
+            Assert.False(mainForm.Visible);
+            tray.Invoke(new Action(() => TestEnvironment.Private(notifyIcon, "OnMouseClick", leftClick)));
+            Assert.True(mainForm.Visible);
         }
     }
 }
