@@ -7,6 +7,11 @@ namespace UsbTranslator.Tests
 {
     public class MainFormTests
     {
+        public MainFormTests()
+        {
+            TestEnvironment.Init();
+        }
+
         private static Dictionary<string, Tuple<string, string>> Mapping(MainForm form)
         {
             return (Dictionary<string, Tuple<string, string>>)TestEnvironment.Private(form, "usbToSerialMapping");
@@ -45,7 +50,7 @@ namespace UsbTranslator.Tests
             TestEnvironment.Private(row, "ConnectButton_Click", null, null);
             Assert.Equal(UsbToSerialControl.ControlState.Disconnected, row.State);
             Assert.False(File.Exists(link));
-            Directory.Delete(folder, true);
+            TestEnvironment.Unplug(folder);
         }
 
         [Theory]
@@ -57,6 +62,8 @@ namespace UsbTranslator.Tests
             Properties.Settings.Default.AdvancedMode = advancedMode;
             // The window starts once both devices are known, as at a start with both plugged in.
             Assert.True(TestEnvironment.WaitUntil(() => 2 == UsbDeviceDetector.AvailableUsbDevices.Count));
+            // The watcher's look reports each of the two; the second report may still be on its way.
+            System.Threading.Thread.Sleep(500);
 
             MainForm form = new MainForm();
             UsbTranslatorPanelControl panel = (UsbTranslatorPanelControl)TestEnvironment.Private(form, "usbTranslatorPanelControl");
@@ -65,8 +72,8 @@ namespace UsbTranslator.Tests
             System.Threading.Thread.Sleep(500);
             Assert.Equal(rows, panel.Count);
             Properties.Settings.Default.AdvancedMode = true;
-            Directory.Delete(first, true);
-            Directory.Delete(second, true);
+            TestEnvironment.Unplug(first);
+            TestEnvironment.Unplug(second);
         }
     }
 }

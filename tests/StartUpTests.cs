@@ -11,6 +11,11 @@ namespace UsbTranslator.Tests
 {
     public class StartUpTests
     {
+        public StartUpTests()
+        {
+            TestEnvironment.Init();
+        }
+
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         static extern uint RegisterWindowMessage(string lpString);
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
@@ -44,25 +49,34 @@ namespace UsbTranslator.Tests
         {
             uint message = RegisterWindowMessage("{E0EBC91B-2663-42E6-960A-D0A6F1AEFCF6}");
             TrayApplication tray = null;
+            bool running = false;
             // The copy's message loop goes on for the rest of the run, as its window takes part in it.
-            Thread thread = new Thread(() => { tray = new TrayApplication(new[] { "minimized" }, message); Application.Run(tray); }) { IsBackground = true };
+            Thread thread = new Thread(() =>
+            {
+                tray = new TrayApplication(new[] { "minimized" }, message);
+                tray.Shown += (sender, e) => running = true;
+                Application.Run(tray);
+            }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            Assert.True(TestEnvironment.WaitUntil(() => null != tray && tray.IsHandleCreated));
+            // Mono makes the copy's window anew once it is shown (ShowInTaskbar), so the copy runs
+            // once its new window has taken a call.
+            Assert.True(TestEnvironment.WaitUntil(() => running && tray.IsHandleCreated));
+            tray.Invoke(new Action(() => { }));
             Form mainForm = (Form)TestEnvironment.Private(tray, "mainForm");
             Assert.False(mainForm.Visible);
 
-            Assert.True(SendNotifyMessage((IntPtr)(-1), message, 0, 0));
-
-            Assert.True(TestEnvironment.WaitUntil(() => mainForm.Visible));
-
-            // A left click on the tray icon hides the window, and the next shows it again.
+            // A left click on the tray icon shows the window, and the next hides it again.
             NotifyIcon notifyIcon = (NotifyIcon)TestEnvironment.Private(tray, "notifyIcon");
             MouseEventArgs leftClick = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
             tray.Invoke(new Action(() => TestEnvironment.Private(notifyIcon, "OnMouseClick", leftClick)));
-            Assert.False(mainForm.Visible);
-            tray.Invoke(new Action(() => TestEnvironment.Private(notifyIcon, "OnMouseClick", leftClick)));
             Assert.True(mainForm.Visible);
+            tray.Invoke(new Action(() => TestEnvironment.Private(notifyIcon, "OnMouseClick", leftClick)));
+            Assert.False(mainForm.Visible);
+
+            // The message reaches each of the copy's windows, and shows the window of the copy.
+            Assert.True(SendNotifyMessage((IntPtr)(-1), message, 0, 0));
+            Assert.True(TestEnvironment.WaitUntil(() => mainForm.Visible));
         }
     }
 }

@@ -24,12 +24,27 @@ namespace UsbTranslator.Tests
             Properties.Settings.Default.AutoConnect = false;
         }
 
+        /// <summary> Sets the environment up before a test class uses the program. </summary>
+        public static void Init() { }
+
         /// <summary> Plugs in a device: its folder on the simulated bus. </summary>
         public static string PlugIn(long serialNumber)
         {
             string folder = Path.Combine(UsbDevicesDir, "0EEA_1013_" + serialNumber);
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>
+        /// Unplugs a device, and gives the program time to be told of it, so that no later window
+        /// hears of it. A device that came and went between two looks of the watcher is never told of.
+        /// </summary>
+        public static void Unplug(string deviceFolder)
+        {
+            Directory.Delete(deviceFolder, true);
+            UsbDeviceBase device = new UsbDeviceBase(0x0EEA, 0x1013, Path.GetFileName(deviceFolder).Split('_')[2]);
+            WaitUntil(() => !UsbDeviceDetector.AvailableUsbDevices.Contains(device), 4000);
+            Thread.Sleep(300);
         }
 
         /// <summary> The device reports these bytes. </summary>

@@ -19,7 +19,7 @@ namespace UsbTranslator.Tests
 
             Assert.Equal(packet, TestEnvironment.FromHost(folder));
             device.Disconnect();
-            Directory.Delete(folder, true);
+            TestEnvironment.Unplug(folder);
         }
 
         [Fact]
@@ -48,7 +48,7 @@ namespace UsbTranslator.Tests
             Assert.Equal(shortReport, reports[2]);
 
             device.Disconnect();
-            Directory.Delete(folder, true);
+            TestEnvironment.Unplug(folder);
         }
 
         [Fact]

@@ -30,13 +30,13 @@ namespace UsbTranslator.Tests
             UsbToSerialConnectionManager.Disconnect("RA800 (SN: 201)", "COM14");
             Assert.False(UsbToSerialConnectionManager.Connected);
             Assert.False(File.Exists(link));
-            Directory.Delete(folder, true);
+            TestEnvironment.Unplug(folder);
         }
 
         [Fact]
         public void UnpluggingAConnectedDeviceEndsTheLink()
         {
-            Directory.Delete(folder, true);
+            TestEnvironment.Unplug(folder);
 
             Assert.True(TestEnvironment.WaitUntil(() => !UsbToSerialConnectionManager.Connected));
             Assert.False(File.Exists(link));

@@ -10,7 +10,7 @@ namespace UsbTranslator.Tests
 
         public VirtualSerialPortTests()
         {
-            Assert.True(Directory.Exists(TestEnvironment.UsbDevicesDir));
+            TestEnvironment.Init();
         }
 
         private VirtualSerialPort Create(string name)
