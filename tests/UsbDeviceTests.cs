@@ -7,6 +7,11 @@ namespace UsbTranslator.Tests
 {
     public class UsbDeviceTests
     {
+        public UsbDeviceTests()
+        {
+            TestEnvironment.Init();
+        }
+
         [Fact]
         public void SendGoesOutInPiecesOfThirtyBytes()
         {
