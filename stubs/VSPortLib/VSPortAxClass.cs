@@ -67,8 +67,7 @@ namespace VSPortLib
                 masterFd = master;
                 slaveFd = slave;
                 link = path;
-                ApplyBaudrate();
-                new Thread(() => ReadLoop(master)) { IsBackground = true }.Start();
+                new Thread(() => ReadLoop(master, slave)) { IsBackground = true }.Start();
                 return true;
             }
         }
@@ -124,10 +123,8 @@ namespace VSPortLib
             tcsetattr(slaveFd, TCSANOW, termios);
         }
 
-        private void ReadLoop(int master)
+        private void ReadLoop(int master, int slave)
         {
-            int slave;
-            lock (syncRoot) slave = slaveFd;
             byte[] buffer = new byte[4096];
             int[] pollFd = new int[] { master, POLLIN };
             while (true)
@@ -153,7 +150,7 @@ namespace VSPortLib
             close(master);
         }
 
-        [DllImport("libc", SetLastError = true)] private static extern int posix_openpt(int flags);
+        [DllImport("libc")] private static extern int posix_openpt(int flags);
         [DllImport("libc")] private static extern int grantpt(int fd);
         [DllImport("libc")] private static extern int unlockpt(int fd);
         [DllImport("libc")] private static extern IntPtr ptsname(int fd);
