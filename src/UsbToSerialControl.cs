@@ -99,8 +99,8 @@ namespace UsbTranslator
 
         private void ConnectButton_Click(object sender, EventArgs e)
         {
-            if (ControlState.Disconnected == state) Raise(ConnectButtonClicked);
-            else if (ControlState.Connected == state) Raise(DisconnectButtonClicked);
+            if (ControlState.Connected == state) Raise(DisconnectButtonClicked);
+            else DoAutoConnect();
         }
 
         // Only the user's changes (SelectionChangeCommitted) count; they are wanted from now on,

@@ -47,10 +47,12 @@ namespace UsbTranslator.Tests
         }
 
         [Fact]
-        public void AutoConnectNeedsADeviceAndAPort()
+        public void AutoConnectAndTheConnectButtonNeedADeviceAndAPort()
         {
             row.SetAvailableNames(new HashSet<string> { "A" }, new HashSet<string>());
             row.DoAutoConnect();
+            row.SetAvailableNames(new HashSet<string> { "B" }, new HashSet<string> { "COM5" });
+            TestEnvironment.Private(row, "ConnectButton_Click", null, null);
             Assert.Empty(raised);
 
             row.SetAvailableNames(new HashSet<string> { "A" }, new HashSet<string> { "COM5" });
