@@ -20,6 +20,8 @@ namespace UsbTranslator
     public TrayApplication(string[] args, uint showAsTopMostWindowMessage)
     {
       this.showAsTopMostWindowMessage = showAsTopMostWindowMessage;
+      // Out of the task bar before the form has a handle, so that OnLoad's change makes no new one.
+      ShowInTaskbar = false;
 
       // MainForm's resources supply the tray icon.
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));

@@ -59,10 +59,7 @@ namespace UsbTranslator.Tests
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            // Mono makes the copy's window anew once it is shown (ShowInTaskbar), so the copy runs
-            // once its new window has taken a call.
-            Assert.True(TestEnvironment.WaitUntil(() => running && tray.IsHandleCreated));
-            tray.Invoke(new Action(() => { }));
+            Assert.True(TestEnvironment.WaitUntil(() => running));
             Form mainForm = (Form)TestEnvironment.Private(tray, "mainForm");
             Assert.False(mainForm.Visible);
 
