@@ -58,6 +58,10 @@ namespace UsbTranslator
             UsbToSerialConnectionManager.UsbDeviceAppeared += UsbDeviceAppearedHandler;
             UsbToSerialConnectionManager.UsbDeviceDisappeared += UsbDeviceDisappearedHandler;
 
+            // The handle exists before the devices are reported, so that their handlers invoke
+            // onto this thread.
+            CreateHandle();
+
             // Retrieve list of currently connected USB devices.
             Task task = new Task(() =>
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace UsbTranslator.Tests
@@ -34,12 +35,15 @@ namespace UsbTranslator.Tests
         }
 
         [Fact]
-        public void ARowConnectsAndDisconnectsItsDeviceAndPort()
+        public void ARowIsAddedOnTheWindowsThreadAndConnectsAndDisconnectsItsDeviceAndPort()
         {
             string folder = TestEnvironment.PlugIn(401);
             Assert.True(TestEnvironment.WaitUntil(() => UsbDeviceDetector.AvailableUsbDevices.Contains(new UsbDeviceBase(0x0EEA, 0x1013, "401"))));
             UsbTranslatorPanelControl panel = (UsbTranslatorPanelControl)TestEnvironment.Private(new MainForm(), "usbTranslatorPanelControl");
+            Thread addedOn = null;
+            panel.UsbToSerialControlAdded += control => addedOn = Thread.CurrentThread;
             Assert.True(TestEnvironment.WaitUntil(() => null != panel.GetUsbToSerialControlByUsbDeviceName("RA800 (SN: 401)")));
+            Assert.Same(Thread.CurrentThread, addedOn);
             UsbToSerialControl row = panel.GetUsbToSerialControlByUsbDeviceName("RA800 (SN: 401)");
             string link = Path.Combine(TestEnvironment.VirtualPortsDir, row.SelectedSerialPortName);
 
@@ -63,13 +67,13 @@ namespace UsbTranslator.Tests
             // The window starts once both devices are known, as at a start with both plugged in.
             Assert.True(TestEnvironment.WaitUntil(() => 2 == UsbDeviceDetector.AvailableUsbDevices.Count));
             // The watcher's look reports each of the two; the second report may still be on its way.
-            System.Threading.Thread.Sleep(500);
+            TestEnvironment.Pause(500);
 
             MainForm form = new MainForm();
             UsbTranslatorPanelControl panel = (UsbTranslatorPanelControl)TestEnvironment.Private(form, "usbTranslatorPanelControl");
 
             Assert.True(TestEnvironment.WaitUntil(() => rows <= panel.Count));
-            System.Threading.Thread.Sleep(500);
+            TestEnvironment.Pause(500);
             Assert.Equal(rows, panel.Count);
             Properties.Settings.Default.AdvancedMode = true;
             TestEnvironment.Unplug(first);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -44,7 +45,7 @@ namespace UsbTranslator.Tests
             Directory.Delete(deviceFolder, true);
             UsbDeviceBase device = new UsbDeviceBase(0x0EEA, 0x1013, Path.GetFileName(deviceFolder).Split('_')[2]);
             WaitUntil(() => !UsbDeviceDetector.AvailableUsbDevices.Contains(device), 4000);
-            Thread.Sleep(300);
+            Pause(300);
         }
 
         /// <summary> The device reports these bytes. </summary>
@@ -80,10 +81,20 @@ namespace UsbTranslator.Tests
             return bytes;
         }
 
+        /// <summary> Waits while the windows made on this thread take their calls. </summary>
+        public static void Pause(int milliseconds)
+        {
+            WaitUntil(() => false, milliseconds);
+        }
+
+        /// <summary> Waits for the condition while the windows made on this thread take their calls. </summary>
         public static bool WaitUntil(Func<bool> condition, int milliseconds = 10000)
         {
             for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); !condition(); Thread.Sleep(50))
+            {
                 if (DateTime.Now > end) return false;
+                Application.DoEvents();
+            }
             return true;
         }
 
