@@ -67,6 +67,8 @@ namespace UsbTranslator
 			{
 				// 通知用のコレクションから接続しようとしているものを削除しておく
 				usbDevice = allUsbDevices.FirstOrDefault(device => usbDeviceName == device.ToString());
+				// A device that has left the pool, e.g. just unplugged, cannot be connected.
+				if (null == usbDevice) return false;
 				// The device and port are taken out of the pools for the notification below, so
 				// listeners do not see them as free while the link is being made; both are put
 				// back afterwards whatever the result.
@@ -114,17 +116,19 @@ namespace UsbTranslator
 				// expected.
 				connection = usbToSerialConnections.FirstOrDefault(c => serialPortName == c.SerialPortName);
 				usbDevice = allUsbDevices.FirstOrDefault(device => usbDeviceName == device.ToString());
-				result = connection.Switch(usbDevice);
-				// A failed switch drops the link from the set without a Disconnect call here.
-				if (!result)
+				// A link already lost, or a device that has left the pool, makes the switch fail.
+				result = null != connection && null != usbDevice && connection.Switch(usbDevice);
+				// A failed switch tears the link down and drops it from the set.
+				if (!result && null != connection)
 				{
+					connection.Disconnect();
 					usbToSerialConnections.Remove(connection);
 					connection.ConnectionLost -= ConnectionLostHandler;
 				}
 			}
 
-			// Listeners are told only on success; after a failure they keep the names they had.
-			if (result && AvailableNamesChanged != null) AvailableNamesChanged(UnboundUsbDeviceNames, UnboundSerialPortNames);
+			// Listeners are told either way, as a failure frees the link's names.
+			if (AvailableNamesChanged != null) AvailableNamesChanged(UnboundUsbDeviceNames, UnboundSerialPortNames);
 			return result;
 		}
 		/// <summary> 切断 </summary>
@@ -134,6 +138,8 @@ namespace UsbTranslator
 			{
 				// 接続を切る
 				UsbToSerialConnection connection = usbToSerialConnections.FirstOrDefault(c => serialPortName == c.SerialPortName);
+				// A link already lost has been torn down and removed by ConnectionLostHandler.
+				if (null == connection) return;
 				// The connection is stopped before it is unhooked and removed, so a ConnectionLost
 				// raised while stopping still reaches the handler.
 				connection.Disconnect();

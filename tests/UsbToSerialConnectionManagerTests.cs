@@ -40,6 +40,21 @@ namespace UsbTranslator.Tests
 
             Assert.True(TestEnvironment.WaitUntil(() => !UsbToSerialConnectionManager.Connected));
             Assert.False(File.Exists(link));
+
+            // The row may still ask for the lost link and the gone device.
+            UsbToSerialConnectionManager.Disconnect("RA800 (SN: 201)", "COM14");
+            Assert.False(UsbToSerialConnectionManager.Switch("RA800 (SN: 201)", "COM14"));
+            Assert.False(UsbToSerialConnectionManager.Connect("RA800 (SN: 201)", "COM14", "9600"));
+        }
+
+        [Fact]
+        public void SwitchingToADeviceThatIsGoneEndsTheLink()
+        {
+            Assert.False(UsbToSerialConnectionManager.Switch("RA800 (SN: 299)", "COM14"));
+
+            Assert.False(UsbToSerialConnectionManager.Connected);
+            Assert.False(File.Exists(link));
+            TestEnvironment.Unplug(folder);
         }
     }
 }
