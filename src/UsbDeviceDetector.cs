@@ -42,7 +42,7 @@ namespace UsbTranslator
     {
       // Emptying the known set makes the next comparison report every device found now as appeared
       // and none as disappeared.
-      availableUsbDevices.Clear();
+      lock (syncRoot) availableUsbDevices.Clear();
       // Passes our own IDs so the filter below lets the call through.
       UsbDeviceChanged(UsbDeviceDetector.USB_DEVICE_VENDOR_ID, UsbDeviceDetector.USB_DEVICE_PRODUCT_ID, null);
     }
