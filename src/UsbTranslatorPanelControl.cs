@@ -139,7 +139,11 @@ namespace UsbTranslator
                 }
             }
 
-            if (null != usbToSerialControlToRemove) this.ConnectionsFlowLayoutPanel.Controls.Remove(usbToSerialControlToRemove);
+            if (null != usbToSerialControlToRemove)
+            {
+                this.ConnectionsFlowLayoutPanel.Controls.Remove(usbToSerialControlToRemove);
+                usbToSerialControlToRemove.Dispose();
+            }
         }
 
         /// <summary>
