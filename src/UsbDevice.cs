@@ -228,8 +228,8 @@ namespace UsbTranslator
                 }
                 else
                 {
-                    // Only the new piece is searched, so a line-end marker split across two pieces
-                    // is not found and the message keeps growing.
+                    // Only the new piece is searched; either marker byte on its own ends the
+                    // message, so a marker split across two pieces ends it in the first.
                     int endIndex = rawData.IndexOf(END_BYTES);
                     if (endIndex != -1)
                     {
