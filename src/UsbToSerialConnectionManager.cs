@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 
 namespace UsbTranslator
 {
@@ -176,22 +175,7 @@ namespace UsbTranslator
 		{
 			get
 			{
-				bool lockTaken = false;
-				bool result;
-
-				try
-				{
-					// Monitor.Enter with lockTaken lets finally release the lock only when it was
-					// actually taken.
-					Monitor.Enter(syncRoot, ref lockTaken);
-					result = 0 < usbToSerialConnections.Count;
-				}
-				finally
-				{
-					if (lockTaken) Monitor.Exit(syncRoot);
-				}
-
-				return result;
+				lock (syncRoot) return 0 < usbToSerialConnections.Count;
 			}
 		}
 		/// <summary> USBデバイス数 </summary>
@@ -199,20 +183,7 @@ namespace UsbTranslator
 		{
 			get
 			{
-				bool lockTaken = false;
-				int result;
-
-				try
-				{
-					Monitor.Enter(syncRoot, ref lockTaken);
-					result = allUsbDevices.Count;
-				}
-				finally
-				{
-					if (lockTaken) Monitor.Exit(syncRoot);
-				}
-
-				return result;
+				lock (syncRoot) return allUsbDevices.Count;
 			}
 		}
 		/// <summary> 繋がっていないUSBデバイスの名前リスト </summary>
