@@ -37,9 +37,8 @@ namespace UsbTranslator
             usbTranslatorPanelControl.Dock = DockStyle.Fill;
             Controls.Add(usbTranslatorPanelControl);
             // BringToFront puts the panel first in the z-order, so its Fill docking gets the space
-            // left by the menu and status strips. The lookup depends on the panel's Name being
-            // "usbTranslatorPanelControl".
-            Controls["usbTranslatorPanelControl"].BringToFront();
+            // left by the menu and status strips.
+            usbTranslatorPanelControl.BringToFront();
 
             // Load back user settings.
             LoadSettings();
@@ -82,7 +81,7 @@ namespace UsbTranslator
             TopMost = true;
             // Raising TopMost to true first brings the window above all others; it is then reset
             // to the menu setting, so it stays on top only when Always on Top is checked.
-            TopMost = TopMost = AlwaysOnTopToolStripMenuItem.Checked;
+            TopMost = AlwaysOnTopToolStripMenuItem.Checked;
         }
 
         #endregion
