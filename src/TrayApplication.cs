@@ -49,7 +49,7 @@ namespace UsbTranslator
       // tray icon
       notifyIcon.Text = "Belnevo USB Com Adapter";
       notifyIcon.Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
-      notifyIcon.MouseClick += notifyIcon_Click;
+      notifyIcon.MouseClick += notifyIcon_MouseClick;
       notifyIcon.ContextMenuStrip = contextMenuStrip;
       notifyIcon.Visible = true;
 
@@ -80,7 +80,7 @@ namespace UsbTranslator
 
     #region Event handler
 
-    void notifyIcon_Click(object sender, EventArgs args)
+    void notifyIcon_MouseClick(object sender, EventArgs args)
     {
       // Subscribed to MouseClick, which passes MouseEventArgs. A right click is left to open the
       // context menu.
