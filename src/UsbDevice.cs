@@ -222,7 +222,7 @@ namespace UsbTranslator
                         {
                             // A non-null buffer means a message is in progress, so later pieces
                             // are appended without checking for a start marker.
-                            receiveBuffer = rawData.ToList<byte>();
+                            receiveBuffer = rawData.ToList();
                         }
                     }
                 }
